@@ -63,7 +63,7 @@ namespace PlatformAPIs
         public const byte AC_SRC_ALPHA = 0x01;
         [DllImport("coredll.dll")]
         public static extern int AlphaBlend(IntPtr hdcDest, int xDest, int yDest, int cxDest, int cyDest,
-		    IntPtr hdcSrc, int xSrc, int ySrc, int cxSrc, int cySrc, BlendFunction blendFunction);
+		    IntPtr hdcSrc, int xSrc, int ySrc, int cxSrc, int cySrc, BLENDFUNCTION blendFunction);
 
         [DllImport("aygshell.dll", SetLastError = true)]
         public extern static bool SHFullScreen(IntPtr hwnd, int state);
