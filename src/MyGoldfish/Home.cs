@@ -95,11 +95,11 @@ namespace MyGoldfish
         public Home()
         {
             this.InitializeComponent();
-            string path = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
-            myleft_mask = new Bitmap(path + "\\Left_mask.jpg");
-            myright_mask = new Bitmap(path + "\\Right_mask.jpg");
-            myleft = new Bitmap(path + "\\Left.jpg");
-            myright = new Bitmap(path + "\\Right.jpg");
+            string path = System.IO.Path.GetDirectoryName(new Uri(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
+            myleft_mask = new Bitmap(Path.Combine(path, "Left_mask.jpg"));
+            myright_mask = new Bitmap(Path.Combine(path, "Right_mask.jpg"));
+            myleft = new Bitmap(Path.Combine(path, "Left.jpg"));
+            myright = new Bitmap(Path.Combine(path, "Right.jpg"));
             this.TopMost = true;
             this.toRight = true;
             frame = 20;
