@@ -20,6 +20,9 @@ namespace MyGoldfish
             if (disposing && components != null) {
                 components.Dispose();
             }
+            if (disposing) {
+                timerSpeed.Dispose();
+            }
 
             base.Dispose(disposing);
         }
@@ -43,6 +46,7 @@ namespace MyGoldfish
         private float stepX = 2;
 
         private Timer timerSpeed = new Timer();
+        private Random random = new Random();
         
         private int count = 0;
         private int MaxCount = 50;
@@ -194,8 +198,8 @@ namespace MyGoldfish
         {
             count = 0;
             // The burst lasts 40 to 109 ticks at a 2 to 21 ms interval.
-            MaxCount = new Random().Next(70) + 40;
-            timerSpeed.Interval = new Random().Next(20) + 2;
+            MaxCount = random.Next(70) + 40;
+            timerSpeed.Interval = random.Next(20) + 2;
             speedMode = true;
             mouseDown = false;
         }
@@ -207,15 +211,15 @@ namespace MyGoldfish
                 count++;
                 if (count > MaxCount) {
                     // The next cycle lasts 30 to 99 ticks.
-                    this.MaxCount = new Random().Next(70) + 30;
+                    this.MaxCount = random.Next(70) + 30;
                     if (speedMode) {
                         timerSpeed.Interval = 50;
                     }
                     count = 0;
                     // stepX ranges over 0.5 to 3.5 px per tick. stepY ranges over -0.25 to 0.25, a
                     // slight vertical drift.
-                    stepX = (float)new Random().NextDouble()*3 + 0.5f;
-                    stepY = ((float)new Random().NextDouble() - 0.5f)*0.5f;
+                    stepX = (float)random.NextDouble()*3 + 0.5f;
+                    stepY = ((float)random.NextDouble() - 0.5f)*0.5f;
                    
                 }
 
@@ -320,6 +324,10 @@ namespace MyGoldfish
                 g1_mask.ReleaseHdc(hBitmap_mask);
                 g2.ReleaseHdc(hMemBitmap);
                 g3.ReleaseHdc(hDestBitmap);
+                g1.Dispose();
+                g1_mask.Dispose();
+                g2.Dispose();
+                g3.Dispose();
                 bitmap2.Dispose();
             }
         }

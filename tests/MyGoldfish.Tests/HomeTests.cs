@@ -135,6 +135,9 @@ namespace MyGoldfish.Tests
             other.Show();
             other.DoubleClickIt();
             Assert.True(other.IsDisposed);
+            Point gone = other.Location;
+            this.Pump(300);
+            Assert.Equal(gone, other.Location);
         }
     }
 }
