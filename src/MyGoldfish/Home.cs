@@ -20,15 +20,13 @@ namespace MyGoldfish
             if (disposing && components != null) {
                 components.Dispose();
             }
-            if (disposing) {
-                timerSpeed.Dispose();
-            }
 
             base.Dispose(disposing);
         }
 
         private void InitializeComponent()
         {
+            this.components = new System.ComponentModel.Container();
             this.SuspendLayout();
             this.AutoScaleDimensions = new System.Drawing.SizeF(96f, 96f);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
@@ -122,6 +120,7 @@ namespace MyGoldfish
             mybitmap2 = new Bitmap(frameWidth, frameHeight);
             g = Graphics.FromImage(mybitmap);
             h = Graphics.FromImage(mybitmap2);
+            components.Add(timerSpeed);
             // 50 ms is the normal tick. The drag release shortens it and the tick restores it.
             timerSpeed.Interval = 50;
             timerSpeed.Enabled = true;
