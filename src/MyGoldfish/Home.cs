@@ -106,9 +106,9 @@ namespace MyGoldfish
             this.toRight = true;
             frame = 20;
             frame = 0;
-            // Each image is a strip of 20 equal frames, so this divisor must match frameCount. For
-            // example, a 2000 px wide strip gives 100 px frames.
-            frameWidth = FullImage.Width/20;
+            // Each image is a strip of frameCount equal frames. For example, a 2000 px wide strip
+            // gives 100 px frames.
+            frameWidth = FullImage.Width/frameCount;
             frameHeight = FullImage.Height;
             this.Width = frameWidth;
             this.Height = frameHeight;
