@@ -104,7 +104,6 @@ namespace MyGoldfish
             myright = new Bitmap(Path.Combine(path, "Right.jpg"));
             this.TopMost = true;
             this.toRight = true;
-            frame = 20;
             frame = 0;
             // Each image is a strip of frameCount equal frames. For example, a 2000 px wide strip
             // gives 100 px frames.
