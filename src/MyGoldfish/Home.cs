@@ -278,8 +278,6 @@ namespace MyGoldfish
             IntPtr hDestBitmap = g3.GetHdc();
             try {
                 PlatformAPIs.PlatformAPIs.Point topLoc = new PlatformAPIs.PlatformAPIs.Point(this.Left, this.Top);
-                PlatformAPIs.PlatformAPIs.Size size = new PlatformAPIs.PlatformAPIs.Size(bitmap.Width, bitmap.Height);
-                PlatformAPIs.PlatformAPIs.Point pointSource = new PlatformAPIs.PlatformAPIs.Point(0, 0);
 
                 // The form paints nothing itself, so each tick the fish is drawn straight onto the
                 // screen DC. membitmap keeps the screen pixels under the fish's last position so
@@ -312,7 +310,7 @@ namespace MyGoldfish
                 // it.
                 PlatformAPIs.PlatformAPIs.BitBlt(hDestBitmap, 0, 0, bitmap2.Width, bitmap2.Height, hBitmap_mask, 0, 0, (uint)PlatformAPIs.PlatformAPIs.TernaryRasterOperations.SRCAND);
                 PlatformAPIs.PlatformAPIs.BitBlt(hDestBitmap, 0, 0, bitmap2.Width, bitmap2.Height, hBitmap, 0, 0, (uint)PlatformAPIs.PlatformAPIs.TernaryRasterOperations.SRCPAINT);
-                PlatformAPIs.PlatformAPIs.BitBlt(screenDC, topLoc.x, topLoc.y, size.cx, size.cy, hDestBitmap, pointSource.x,pointSource.y, (uint)PlatformAPIs.PlatformAPIs.TernaryRasterOperations.SRCCOPY);
+                PlatformAPIs.PlatformAPIs.BitBlt(screenDC, topLoc.x, topLoc.y, bitmap.Width, bitmap.Height, hDestBitmap, 0, 0, (uint)PlatformAPIs.PlatformAPIs.TernaryRasterOperations.SRCCOPY);
             }
             finally {
                 // The screen DC and every HDC taken from a Graphics must be released on each call,
