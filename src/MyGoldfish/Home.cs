@@ -89,10 +89,10 @@ namespace MyGoldfish
         private Image myright;
         private Image myright_mask;
         private Image myleft_mask;
-        private Bitmap mybitmap;
-        private Bitmap mybitmap2;
-        private Graphics g;
-        private Graphics h;
+        private Bitmap frameBitmap;
+        private Bitmap frameBitmap_mask;
+        private Graphics frameGraphics;
+        private Graphics frameGraphics_mask;
 
         public Home()
         {
@@ -115,10 +115,10 @@ namespace MyGoldfish
             // Start one frame width left of the screen, so the fish swims in from off-screen.
             left = -frameWidth;
             top = Screen.PrimaryScreen.WorkingArea.Height/2.0f;
-            mybitmap = new Bitmap(frameWidth, frameHeight);
-            mybitmap2 = new Bitmap(frameWidth, frameHeight);
-            g = Graphics.FromImage(mybitmap);
-            h = Graphics.FromImage(mybitmap2);
+            frameBitmap = new Bitmap(frameWidth, frameHeight);
+            frameBitmap_mask = new Bitmap(frameWidth, frameHeight);
+            frameGraphics = Graphics.FromImage(frameBitmap);
+            frameGraphics_mask = Graphics.FromImage(frameBitmap_mask);
             components.Add(timerSpeed);
             // 50 ms is the normal tick. The drag release shortens it and the tick restores it.
             timerSpeed.Interval = 50;
@@ -153,15 +153,15 @@ namespace MyGoldfish
         {
             get
             {
-                g.DrawImage(FullImage , 0, 0, new Rectangle(frameWidth * frame, 0, (frameWidth * frame) + frameWidth, frameHeight), GraphicsUnit.Pixel);
-                return mybitmap;
+                frameGraphics.DrawImage(FullImage , 0, 0, new Rectangle(frameWidth * frame, 0, (frameWidth * frame) + frameWidth, frameHeight), GraphicsUnit.Pixel);
+                return frameBitmap;
             }
         }
 
         public Bitmap FrameImage_mask {
             get {
-                h.DrawImage(FullImage_mask, 0, 0, new Rectangle(frameWidth * frame, 0, (frameWidth * frame) + frameWidth, frameHeight), GraphicsUnit.Pixel);
-                return mybitmap2;
+                frameGraphics_mask.DrawImage(FullImage_mask, 0, 0, new Rectangle(frameWidth * frame, 0, (frameWidth * frame) + frameWidth, frameHeight), GraphicsUnit.Pixel);
+                return frameBitmap_mask;
             }
         }
         #endregion
