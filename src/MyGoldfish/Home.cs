@@ -265,11 +265,11 @@ namespace MyGoldfish
         #region -- Alpha Blending
 
         public void SetBits(Bitmap bitmap, Bitmap bitmap_mask) {
-            Bitmap bitmap2 = new Bitmap(bitmap.Width, bitmap.Height); 
+            Bitmap destBitmap = new Bitmap(bitmap.Width, bitmap.Height); 
             Graphics g1 = Graphics.FromImage(bitmap);
             Graphics g1_mask = Graphics.FromImage(bitmap_mask);
             Graphics g2 = Graphics.FromImage(membitmap);
-            Graphics g3 = Graphics.FromImage(bitmap2);
+            Graphics g3 = Graphics.FromImage(destBitmap);
 
             IntPtr screenDC = PlatformAPIs.PlatformAPIs.GetDCCE(IntPtr.Zero);
             IntPtr hBitmap = g1.GetHdc();
@@ -308,8 +308,8 @@ namespace MyGoldfish
                 // clears it where the mask is black. SRCPAINT then ORs in the sprite. This only
                 // looks right if the mask is black under the fish and the sprite is black outside
                 // it.
-                PlatformAPIs.PlatformAPIs.BitBlt(hDestBitmap, 0, 0, bitmap2.Width, bitmap2.Height, hBitmap_mask, 0, 0, (uint)PlatformAPIs.PlatformAPIs.TernaryRasterOperations.SRCAND);
-                PlatformAPIs.PlatformAPIs.BitBlt(hDestBitmap, 0, 0, bitmap2.Width, bitmap2.Height, hBitmap, 0, 0, (uint)PlatformAPIs.PlatformAPIs.TernaryRasterOperations.SRCPAINT);
+                PlatformAPIs.PlatformAPIs.BitBlt(hDestBitmap, 0, 0, destBitmap.Width, destBitmap.Height, hBitmap_mask, 0, 0, (uint)PlatformAPIs.PlatformAPIs.TernaryRasterOperations.SRCAND);
+                PlatformAPIs.PlatformAPIs.BitBlt(hDestBitmap, 0, 0, destBitmap.Width, destBitmap.Height, hBitmap, 0, 0, (uint)PlatformAPIs.PlatformAPIs.TernaryRasterOperations.SRCPAINT);
                 PlatformAPIs.PlatformAPIs.BitBlt(screenDC, topLoc.x, topLoc.y, bitmap.Width, bitmap.Height, hDestBitmap, 0, 0, (uint)PlatformAPIs.PlatformAPIs.TernaryRasterOperations.SRCCOPY);
             }
             finally {
@@ -324,7 +324,7 @@ namespace MyGoldfish
                 g1_mask.Dispose();
                 g2.Dispose();
                 g3.Dispose();
-                bitmap2.Dispose();
+                destBitmap.Dispose();
             }
         }
        
